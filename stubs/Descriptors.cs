@@ -94,9 +94,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 	{
 		internal readonly GridGroupingControl Grid;
 
-		public GridTableDescriptor() : this(null) { }
-
-		internal GridTableDescriptor(GridGroupingControl grid)
+		internal GridTableDescriptor(GridGroupingControl grid = null)
 		{
 			Grid = grid;
 			VisibleColumns = new GridVisibleColumnDescriptorCollection(this);
@@ -158,20 +156,18 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 
 	public class GridSummaryRowDescriptor
 	{
-		public GridSummaryRowDescriptor(string name) { Name = name; }
-		public string Name { get; }
+		public GridSummaryRowDescriptor(string name) { }
 		public string Title { get; set; }
 		public List<GridSummaryColumnDescriptor> SummaryColumns { get; } = new List<GridSummaryColumnDescriptor>();
 	}
 
 	public class GridSummaryColumnDescriptor
 	{
+		/// <summary>DoubleAggregate, the one summary type: values parsed as numbers.</summary>
 		public GridSummaryColumnDescriptor(string name, SummaryType summaryType, string dataMember, string format)
 		{
-			Name = name; SummaryType = summaryType; DataMember = dataMember; Format = format;
+			DataMember = dataMember; Format = format;
 		}
-		public string Name { get; }
-		public SummaryType SummaryType { get; }
 		public string DataMember { get; }
 		/// <summary>Each "{Sum:fmt}" or "{Average:fmt}" is replaced by that value, formatted by fmt.</summary>
 		public string Format { get; }
