@@ -166,8 +166,10 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 		/// <summary>DoubleAggregate, the one summary type: values parsed as numbers.</summary>
 		public GridSummaryColumnDescriptor(string name, SummaryType summaryType, string dataMember, string format)
 		{
-			DataMember = dataMember; Format = format;
+			Name = name; DataMember = dataMember; Format = format;
 		}
+		/// <summary>Summaries are resolved by name: the first summary column with a name computes it for every row.</summary>
+		internal string Name { get; }
 		public string DataMember { get; }
 		/// <summary>Each "{Sum:fmt}" or "{Average:fmt}" is replaced by that value, formatted by fmt.</summary>
 		public string Format { get; }

@@ -164,7 +164,7 @@ namespace Syncfusion.Windows.Forms.Grid.Grouping
 				var values = new object[shown.Count];
 				values[0] = summaryRow.Title;
 				foreach (var c in summaryRow.SummaryColumns)
-					values[shown.FindIndex(s => s.Name == c.DataMember)] = c.GetText(records);
+					values[shown.FindIndex(s => s.Name == c.DataMember)] = TableDescriptor.SummaryRows.SelectMany(s => s.SummaryColumns).First(s => s.Name == c.Name).GetText(records);
 				AddRow(summaryRow, false, values).DefaultCellStyle.BackColor = Color.Lavender;
 			}
 		}

@@ -136,8 +136,7 @@ namespace GGC_SummaryRow_Custom
 			rd.SummaryColumns.Add(cd);
 			this.gridGroupingControl1.TableDescriptor.SummaryRows.Add(rd);
 
-			// This reuses the name "ExpenseSummary", but it sits in its own summary row.
-			cd = new GridSummaryColumnDescriptor("ExpenseSummary", SummaryType.DoubleAggregate, "Expense", "{Average:##.##}");
+			cd = new GridSummaryColumnDescriptor("ExpenseAverage", SummaryType.DoubleAggregate, "Expense", "{Average:##.##}");
 			rd = new GridSummaryRowDescriptor("ExpenseRow2");
 			rd.Title = "Average";
 			rd.SummaryColumns.Add(cd);
